@@ -26,8 +26,9 @@ namespace SerialCom
         {
             // Each chip register address maps to a fixed slot. Slots 0 to 12 of Read_ChipData are
             // the settings registers, slot 13 is REG_BASE and slot 14 is REG_USERID. The three
-            // extra check registers go to Read_OtherCheckData instead. Any other address is
-            // ignored, so a stray reply never sets a flag.
+            // extra check registers go to Read_OtherCheckData instead. The calibration result
+            // (0x113) is only written to the log. Any other address is ignored, so a stray reply
+            // never sets a flag.
             switch (Read_Addr)
             {
                 case 0: //REG_BASE
@@ -106,6 +107,9 @@ namespace SerialCom
                     Read_ChipData[12] = Read_Data;
                     Flag_ReadUpdata[12] = true;
                     break;
+                case 275://0x113 自校准结果 [7:6]
+                    GUI_RecTest("自校准结果: 0x" + Read_Data.ToString("X2") + "  [7:6] = " + ((Read_Data >> 6) & 0x03) + "\n", true);
+                    break;
                 default:
                     break;
             }
@@ -117,9 +121,9 @@ namespace SerialCom
         /// <param name="recdat">十六进制数据</param>
         private void Receive_Data(String Recdat)//神坑在此
         {
-            // A serial chunk can hold only part of a reply, so text builds up in receivedd until a
-            // marker word shows up. Receive_Data2 appends the same chunk to the same buffer.
-            receivedd += Recdat;
+            // Each chunk is read on its own, so an earlier reply's address and data are never
+            // parsed again.
+            receivedd = Recdat;
 
             if (receivedd.Contains("Read"))
             {
@@ -184,6 +188,7 @@ namespace SerialCom
                                         Send("$R,P,W,0003,0003,0007#");
                                         Thread.Sleep(200);
                                         Send("$P,R,O,6816,FFFF,FFFF#");
+                                        Flag_Burn = true;
                                         Thread.Sleep(500);
                                         Flag_SELAngle = false;
                                         Flag_Reg = false;
@@ -263,7 +268,7 @@ namespace SerialCom
         /// <param name="recdat">十六进制数据</param>
         private void Receive_Data2(String Recdat)//神坑在此
         {
-            receivedd += Recdat;
+            receivedd = Recdat;
             if (receivedd.Contains("%"))                                      //判断接收位
             {
                 Hardware_Version = Regex.Replace(receivedd, "%", "");
@@ -295,6 +300,7 @@ namespace SerialCom
             Thread.Sleep(1000);
             if (receivedd.Contains("成功"))                     //准进位     //判断接收位
             {
+                Flag_Burn = false;
                 Btn_rResultChoose(1);
                 GUI_RecTest("数据烧录成功！\n", true);
                 power_off();
@@ -302,6 +308,7 @@ namespace SerialCom
             }
             else if (receivedd.Contains("失败"))                   //No 准进位
             {
+                Flag_Burn = false;
                 Btn_rResultChoose(2);
                 GUI_RecTest("芯片烧录失败，请检查端口连接及可用烧录次数！\n", true);
                 power_off();
@@ -374,9 +381,18 @@ namespace SerialCom
                     string recData = System.Text.Encoding.Default.GetString(buffer);  //字节数据转换为字符串 串口波特率115200
                     UIAction(() =>
                     {
-                        // Every chunk is offered to both parsers in this order on the UI thread.
-                        Receive_Data(recData);
-                        Receive_Data2(recData);
+                        // The flags are read on the UI thread, where the actions set them: a
+                        // register-tab reply is shown as it came, an awaited burn result goes to
+                        // Receive_Data3 alone, and any other chunk is offered to both parsers.
+                        if (Flag_Reg)
+                            recTBox.AppendText(recData);
+                        else if (Flag_Burn)
+                            Receive_Data3(recData);
+                        else
+                        {
+                            Receive_Data(recData);
+                            Receive_Data2(recData);
+                        }
                     });
                 }
                 else

@@ -254,9 +254,8 @@ namespace SerialCom
             //文件不存在创建并关闭占用
             File.Create(logFile.FileName).Dispose();                              
             File.AppendAllText(logFile.FileName, DateTime.Now.ToString("---yyyy/MM/dd/HH/mm---\n"));   
-            //设置隐藏和只读属性
+            //设置隐藏属性（不设只读，日志要继续追加）
             fileInfo.Attributes = FileAttributes.Hidden;
-            fileInfo.IsReadOnly = true;
             //=============================                     
 
             //=========获取***有效串口并显示====================
@@ -947,7 +946,7 @@ namespace SerialCom
         {
             if (Read_Count == 0)
             {
-                Read_ChipData_power = Read_ChipData;
+                Read_ChipData_power = (byte[])Read_ChipData.Clone();
                 Read_Count = 1;
                 Flag_PowerOnCheck = false;
                 Vo_Read_ChipData();//第一次读取转换
