@@ -118,11 +118,13 @@ namespace SerialCom
             if (Cb_UVW.IsChecked == true)
             {
                 tb_UVW.IsEnabled = true;
+                tb_UorA.IsEnabled = true;
                 check_all();
             }
             else
             {
                 tb_UVW.IsEnabled = false;
+                tb_UorA.IsEnabled = false;
                 Cb_All.IsChecked = false;
             }
         }

@@ -390,6 +390,7 @@ namespace SerialCom
         {
             BtnPowerIsOpen = false;
             Flag_Reg = false;
+            Flag_Burn = false;
 
             Color ForegroundBrushcol = (Color)ColorConverter.ConvertFromString("#FF7F7F7F"); //标签位#FF7F7F7F                  
             LabPower.Content = "电源 关";

@@ -45,6 +45,7 @@ namespace SerialCom
                     Read_Count = 0;
                     Flag_PowerOnCheck = false;
                     Flag_Check = false;
+                    Flag_Burn = false;
 
                     Vo_Read_ChipData();//读取芯片数据
 
