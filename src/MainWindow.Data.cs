@@ -246,7 +246,7 @@ namespace SerialCom
         private void cb_all()
         {
             foreach (var cb in Cb_Params()) cb.IsChecked = Cb_All.IsChecked == true;
-            cb_UorA(); cb_UVW(); cb_Zdeg(); cb_Zoffset(); cb_DIR(); cb_Zplu(); cb_Zedge(); cb_Zphase();
+            cb_UVW(); cb_Zdeg(); cb_Zoffset(); cb_DIR(); cb_Zplu(); cb_Zedge(); cb_Zphase();
             cb_useid(); cb_PWM_SEL(); cb_PWM_FQ(); cb_PWM_POL(); cb_BW(); cb_HYST(); cb_CALFREQ();
         }
 
