@@ -121,11 +121,13 @@ namespace SerialCom
         /// <param name="recdat">十六进制数据</param>
         private void Receive_Data(String Recdat)//神坑在此
         {
-            // Each chunk is read on its own, so an earlier reply's address and data are never
-            // parsed again.
-            receivedd = Recdat;
+            // A serial chunk can hold only part of a reply, so a marker word whose address and
+            // data fields have not all come waits in receivedd for the next chunk. Any other text
+            // was read already and is dropped, so an earlier reply is never parsed again.
+            receivedd = (receivedd.Contains("Read") && receivedd.Split('\t', '\n').Length < 4 ? receivedd : "") + Recdat;
 
-            if (receivedd.Contains("Read"))
+            // A reply is read once the line end after its data field has come.
+            if (receivedd.Contains("Read") && receivedd.Split('\t', '\n').Length > 3)
             {
                 Flag_DatUPD = true;
                 // With the fixed prefix removed, the address and data fields land at split index 1
@@ -268,10 +270,11 @@ namespace SerialCom
         /// <param name="recdat">十六进制数据</param>
         private void Receive_Data2(String Recdat)//神坑在此
         {
-            receivedd = Recdat;
-            if (receivedd.Contains("%"))                                      //判断接收位
+            // The version reply is read from this chunk alone, so it adds nothing to the reply text
+            // that Receive_Data keeps in receivedd.
+            if (Recdat.Contains("%"))                                      //判断接收位
             {
-                Hardware_Version = Regex.Replace(receivedd, "%", "");
+                Hardware_Version = Regex.Replace(Recdat, "%", "");
                 Hardware.Text = Hardware_Version;
                 // This is a substring test, so any reported version text containing "19.0" is
                 // accepted.
@@ -566,7 +569,13 @@ namespace SerialCom
                 String[] messages = dddaat.Split('\t', '\n');
                 // "Status" and "Data" take fields 0 and 1, so row k sits at fields 2+2k and 3+2k
                 // (row 0 at 2 and 3, row 15 at 32 and 33). The text therefore needs at least 34
-                // fields, and anything after field 33 is ignored.
+                // fields, and anything after field 33 is ignored. A text with fewer fields, or with
+                // a status that is not True or False, is refused before any control changes.
+                if (messages.Length < 34 || Enumerable.Range(1, 16).Any(k => !bool.TryParse(messages[2 * k], out _)))
+                {
+                    MessageBox.Show("文件内容格式有误，无法读取！");
+                    return;
+                }
                 data[0] = messages[2];
                 Mode[0] = messages[3];
                 data[1] = messages[4];
@@ -704,7 +713,15 @@ namespace SerialCom
             openFile.Filter = "TXT文本|*.txt";
             if (openFile.ShowDialog() == true)
             {
-                File_Readtxt = System.IO.File.ReadAllText(openFile.FileName);
+                try
+                {
+                    File_Readtxt = System.IO.File.ReadAllText(openFile.FileName);
+                }
+                catch (Exception)
+                {
+                    MessageBox.Show("文件读取失败！", "错误");
+                    return;
+                }
                 Recfile_read(File_Readtxt);
             }
         }
@@ -750,11 +767,18 @@ namespace SerialCom
                 saveFile.Filter = "TXT文本|*.txt";
                 if (saveFile.ShowDialog() == true)
                 {
-                    System.IO.File.WriteAllText(saveFile.FileName, File_Writetxt);
-                    // A separator and timestamp trail the data. The reader ignores them because
-                    // they come after field 33.
-                    System.IO.File.AppendAllText(saveFile.FileName, "\r\n------" + DateTime.Now.ToString() + "\r\n");
-                    MessageBox.Show("保存成功！");
+                    try
+                    {
+                        System.IO.File.WriteAllText(saveFile.FileName, File_Writetxt);
+                        // A separator and timestamp trail the data. The reader ignores them because
+                        // they come after field 33.
+                        System.IO.File.AppendAllText(saveFile.FileName, "\r\n------" + DateTime.Now.ToString() + "\r\n");
+                        MessageBox.Show("保存成功！");
+                    }
+                    catch (Exception)
+                    {
+                        MessageBox.Show("文件保存失败！", "错误");
+                    }
                 }
             }
         }
@@ -774,8 +798,15 @@ namespace SerialCom
                 if (saveFile.ShowDialog() == true)
                 {
                     GUI_RecTest(File_Writetxt.Length.ToString(), false);
-                    System.IO.File.AppendAllText(saveFile.FileName, File_Writetxt);
-                    MessageBox.Show("Added successful！");
+                    try
+                    {
+                        System.IO.File.AppendAllText(saveFile.FileName, File_Writetxt);
+                        MessageBox.Show("Added successful！");
+                    }
+                    catch (Exception)
+                    {
+                        MessageBox.Show("File save failed!", "Error");
+                    }
                 }
             }
         }

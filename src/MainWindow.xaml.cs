@@ -608,7 +608,15 @@ private void btn_Register_in_Click(object sender, RoutedEventArgs e)
     {
         // File.ReadAllText uses its default encoding detection. Files written by File.WriteAllText
         // below read back the same way.
-        File_Readtxt2 = File.ReadAllText(ofdialog.FileName);        //将文件内容读出保存在变量中。
+        try
+        {
+            File_Readtxt2 = File.ReadAllText(ofdialog.FileName);        //将文件内容读出保存在变量中。
+        }
+        catch (Exception)
+        {
+            MessageBox.Show("文件读取失败！", "错误");
+            return;
+        }
         Recfile_read2(File_Readtxt2);                              //处理，显示在界面框中。
     }
 }
@@ -665,8 +673,15 @@ private void btn_Register_out_Click(object sender, RoutedEventArgs e)
         if (savedialog.ShowDialog() == true)
         {
             // WriteAllText overwrites an existing file of the same name.
-            File.WriteAllText(savedialog.FileName, File_Writetxt2);         //保存文件，File_Writetxt2为文件内容。
-            MessageBox.Show("保存成功！");
+            try
+            {
+                File.WriteAllText(savedialog.FileName, File_Writetxt2);         //保存文件，File_Writetxt2为文件内容。
+                MessageBox.Show("保存成功！");
+            }
+            catch (Exception)
+            {
+                MessageBox.Show("文件保存失败！", "错误");
+            }
         }
     }
 }
