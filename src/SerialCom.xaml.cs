@@ -379,9 +379,9 @@ namespace SerialCom
                 {
                     Zero_deg = 0;
                 }
-                // Adding 0.5 rounds to the nearest count. An input that rounds up to 4096 is a
-                // whole turn and is written as 0, so it fits the 12-bit field.
-                Hex_Zero = (UInt16)(Convert.ToUInt16(Zero_deg + 0.5) % 4096);
+                // Adding 0.5 and truncating rounds to the nearest count. An input that rounds up
+                // to 4096 is a whole turn and is written as 0, so it fits the 12-bit field.
+                Hex_Zero = (UInt16)((UInt16)(Zero_deg + 0.5) % 4096);
                 SEND_DATA_EN[6] = true;
 
 
