@@ -29,7 +29,7 @@ namespace SerialCom
         private bool WaitClose = false;
         private bool ComPortIsOpen = false;
         private bool BtnPowerIsOpen = false;
-        private string receivedd = "";
+        private string receivedText = "";
         private string Hardware_Version = "";
         #endregion
 
@@ -83,7 +83,7 @@ namespace SerialCom
         private string[] SEND_ADDR_HEX = { "001B", "001C", "0025", "0030", "0031", "0032", "0033", "0034", "0041", "0011" };
         private byte Hex_DIR, Hex_ZWID, Hex_ZN, Hex_UVW, Hex_BW, Hex_HYST, Hex_PWMFQ;
         private ushort Hex_Zero, ABZ_RES, UVW_RES, ABZ1_RES, tUSER_ID, MTP_PAGE;
-        private double ZERO_POS_Offset, Zero_deg, ReCheckZero;
+        private double ZERO_POS_Offset, Zero_Counts, ReCheckZero;
         private float Read_Zdeg, ReZero;
         private uint Read_ABZ, Read_UVW;
         #endregion
@@ -93,7 +93,7 @@ namespace SerialCom
             InitializeComponent();
         }
 
-        private Color Colock_ChangeString(string sColor)
+        private Color Color_ChangeString(string sColor)
         {
             return (Color)ColorConverter.ConvertFromString(sColor);
         }
@@ -250,20 +250,20 @@ namespace SerialCom
             cb_useid(); cb_PWM_SEL(); cb_PWM_FQ(); cb_PWM_POL(); cb_BW(); cb_HYST(); cb_CALFREQ();
         }
 
-        private void Butten_ALListrue()
+        private void Button_ALListrue()
         {
-            Butten_Enable(true);
+            Button_Enable(true);
         }
 
-        private void Butten_ALLisfalse()
+        private void Button_ALLisfalse()
         {
-            Butten_Enable(false);
+            Button_Enable(false);
             foreach (var tb in new System.Windows.Controls.Control[] { tb_UorA, tb_UVW, tb_zero_po, tb_zero_of, tb_DIR,
                 tb_Zpulse, tb_ZEDGE, tb_ZPHASE, tb_USERID, tb_PWM_SEL, tb_PWM_FQ, tb_PWM_POL, tb_BW, tb_HYST, tb_CALFREQ })
                 tb.IsEnabled = false;
         }
 
-        private void Butten_Enable(bool en)
+        private void Button_Enable(bool en)
         {
             Cb_All.IsEnabled = en;
             foreach (var cb in Cb_Params()) cb.IsEnabled = en;

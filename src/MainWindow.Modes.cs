@@ -46,7 +46,7 @@ namespace SerialCom
         }
 
         //////////////////////////////////////////////////////////////////////////////////////////
-        private bool FunctionAdd_Passwore(string sPassWord)
+        private bool FunctionAdd_Password(string sPassWord)
         {
             ushort sGetPassWord = 0;
             // Owner ties the dialog to this window, and ShowDialog blocks until the user closes
@@ -76,7 +76,7 @@ namespace SerialCom
 
         }//返回是否成功
 
-        private void AuToProgramSet(ushort sWinPow)
+        private void AutoProgramSet(ushort sWinPow)
         {
             Register.Visibility = Visibility.Hidden;
             // The tab change is queued on the dispatcher rather than set directly, so it runs
@@ -111,7 +111,7 @@ namespace SerialCom
             bool passBool = false;
             // Every state change below depends on this dialog succeeding; a rejected entry leaves
             // the window in its current mode.
-            passBool = FunctionAdd_Passwore("123456");
+            passBool = FunctionAdd_Password("123456");
 
             if (passBool)
             {
@@ -141,7 +141,7 @@ namespace SerialCom
 
         private void Menu_Au_Click(object sender, RoutedEventArgs e)
         {
-            AuToProgramSet(1);
+            AutoProgramSet(1);
         }
 
         private void openBtn_PreviewKeyDown(object sender, KeyEventArgs e)

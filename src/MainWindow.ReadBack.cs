@@ -297,14 +297,14 @@ namespace SerialCom
 
             ITEMS_init();
             Btn_rResultChoose(0);
-            AuToProgramSet(0);
+            AutoProgramSet(0);
             //============================================
             ComPort.ReadTimeout = 8000;//设置超时时间
             ComPort.WriteTimeout = 8000;
             ComPort.ReadBufferSize = 1024;
             ComPort.WriteBufferSize = 1024;
 
-            Butten_ALLisfalse();             
+            Button_ALLisfalse();             
             btn_Power.IsEnabled = false;
             ComPort.DataReceived +=  ComReceive;
             System.Threading.Thread startlisen = new System.Threading.Thread(ComRec);
@@ -337,8 +337,8 @@ namespace SerialCom
             ComPortIsOpen = true;//端口 开          
             WaitClose = false;//监听继续
             btn_Power.IsEnabled = true;//电源使能
-            AvailableComCbobox.Background = new SolidColorBrush(Colock_ChangeString("#FF2D2E2F"));//下拉框 灰色
-            AvailableComCbobox.Foreground = new SolidColorBrush(Colock_ChangeString("#DFFF5858"));//下拉框 红字
+            AvailableComCbobox.Background = new SolidColorBrush(Color_ChangeString("#FF2D2E2F"));//下拉框 灰色
+            AvailableComCbobox.Foreground = new SolidColorBrush(Color_ChangeString("#DFFF5858"));//下拉框 红字
             AvailableComCbobox.IsEnabled = false;
            
             //==============换行显示==============
@@ -793,11 +793,11 @@ namespace SerialCom
             tb_zero_po.Text = Read_Zdeg.ToString("f3");//当前原始角度值
         }
 
-        private void Show_ERRInfo(string infomation, bool ShowBox)//打印异常信息
+        private void Show_ERRInfo(string information, bool ShowBox)//打印异常信息
         {
-            GUI_RecTest(infomation, true);
+            GUI_RecTest(information, true);
             if (ShowBox)
-                System.Windows.MessageBox.Show(infomation);
+                System.Windows.MessageBox.Show(information);
         }
 
         //检查编程下载校准后的校准寄存器和ZERO_set寄存器是否一致
@@ -810,7 +810,7 @@ namespace SerialCom
                 ReZero = ((uint)((Read_ChipData[0] * 1024
                     + (Read_ChipData[1] >> 2) * 16
                     + (int)(Read_ChipData[2] / 16)) * 360)) / 262144f;//重新读取零位角度
-                ReCheckZero = Math.Abs(Zero_deg * 360.0 / 4096.0 - ReZero);//比较大小
+                ReCheckZero = Math.Abs(Zero_Counts * 360.0 / 4096.0 - ReZero);//比较大小
                 if ((ReCheckZero >= 0.5) & (ReCheckZero <= 359.5))
                 {
                     {
@@ -1002,24 +1002,24 @@ namespace SerialCom
 
         }
 
-        private bool PowerOn_Checkregiest()
+        private bool PowerOn_CheckRegister()
         {
-            byte cheakdat_1 = 0, cheakdat_2 = 0;
-            byte cheakdat_3 = 0, cheakdat_4 = 0;
+            byte checkdat_1 = 0, checkdat_2 = 0;
+            byte checkdat_3 = 0, checkdat_4 = 0;
 
-            cheakdat_1 = Read_ChipID;
-            cheakdat_2 = Read_OtherCheckData[0];
-            cheakdat_3 = Read_OtherCheckData[1];
-            cheakdat_4 = Read_OtherCheckData[2];
+            checkdat_1 = Read_ChipID;
+            checkdat_2 = Read_OtherCheckData[0];
+            checkdat_3 = Read_OtherCheckData[1];
+            checkdat_4 = Read_OtherCheckData[2];
 
 
-            if (((cheakdat_1 & 0x81) == 0x81) && (cheakdat_1 != 0xff))
+            if (((checkdat_1 & 0x81) == 0x81) && (checkdat_1 != 0xff))
             {
-                if ((cheakdat_2 & 0x0f) == 0x04)
+                if ((checkdat_2 & 0x0f) == 0x04)
                 {
-                    if ((cheakdat_3 & 0x1f) == 0x18)
+                    if ((checkdat_3 & 0x1f) == 0x18)
                     {
-                        if ((cheakdat_4 & 0xf7) == 0x11)
+                        if ((checkdat_4 & 0xf7) == 0x11)
                         {
                             return true;
 

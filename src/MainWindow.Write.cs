@@ -49,7 +49,7 @@ namespace SerialCom
 
                     Vo_Read_ChipData();//读取芯片数据
 
-                    Butten_ALListrue();
+                    Button_ALListrue();
                     cb_DIR(); cb_UVW();cb_Zplu(); cb_Zedge(); cb_Zphase(); cb_Zdeg(); cb_Zoffset();
                     cb_PWM_FQ(); cb_PWM_POL(); cb_PWM_SEL(); cb_HYST(); cb_BW(); cb_useid(); cb_CALFREQ();
 
@@ -366,22 +366,22 @@ namespace SerialCom
                 {
                     Flag_DataCheck[6] = true;
 
-                    Double tt = Convert.ToDouble(tb_zero_of.Text);
+                    Double offset_deg = Convert.ToDouble(tb_zero_of.Text);
 
                     // A negative offset is wrapped into 0..360 before scaling. The range check in
                     // zero_of_textchange keeps the value within -360..360.
-                    if (tt < 0) { tt = tt + 360; }
+                    if (offset_deg < 0) { offset_deg = offset_deg + 360; }
                     // Degrees are scaled to 4096 counts per turn. For example, 90° becomes 1024
                     // and -90° becomes 270°, which is 3072.
-                    Zero_deg = (tt) * 4096 / 360;
+                    Zero_Counts = (offset_deg) * 4096 / 360;
                 }
                 else
                 {
-                    Zero_deg = 0;
+                    Zero_Counts = 0;
                 }
                 // Adding 0.5 and truncating rounds to the nearest count. An input that rounds up
                 // to 4096 is a whole turn and is written as 0, so it fits the 12-bit field.
-                Hex_Zero = (UInt16)((UInt16)(Zero_deg + 0.5) % 4096);
+                Hex_Zero = (UInt16)((UInt16)(Zero_Counts + 0.5) % 4096);
                 SEND_DATA_EN[6] = true;
 
 
@@ -677,7 +677,7 @@ namespace SerialCom
         /// The user ID must be 0..255. Unparsable text is mapped to -1 so that it fails the range
         /// check.
         /// </summary>
-        private void used_id_textchange()
+        private void user_id_textchange()
         {
             if (!string.IsNullOrEmpty(tb_USERID.Text))                         //不为空判断
             {
@@ -741,7 +741,7 @@ namespace SerialCom
 
         private void tb_USERID_TextChanged(object sender, TextChangedEventArgs e)
         {
-            used_id_textchange();
+            user_id_textchange();
         }
 
 
@@ -857,7 +857,7 @@ namespace SerialCom
 
                
                  power_on();
-                    Butten_ALLisfalse();
+                    Button_ALLisfalse();
                     btn_write.IsEnabled = true;
                 GUI_RecTest("\n", true);
 
@@ -1018,7 +1018,7 @@ namespace SerialCom
                     Send("$R,P,W,0003,0003,0000#");
                     System.Threading.Thread.Sleep(200);
                     Send("$R,P,W,0003,0001,0000#");
-                    Butten_ALLisfalse();
+                    Button_ALLisfalse();
                     GUI_RecTest("\n", false);
                     AddTime_Torectext();
                     GUI_RecTest("芯片电源断电！\n", true);
@@ -1112,7 +1112,7 @@ namespace SerialCom
             {
                 if (Flag_TabCon == false)
                 {
-                    isOpen = FunctionAdd_Passwore("UNLOCK_PASSWORD_PLACEHOLDER");
+                    isOpen = FunctionAdd_Password("UNLOCK_PASSWORD_PLACEHOLDER");
                     if (isOpen == true)
                     {
                         Register.Visibility = Visibility.Visible;

@@ -122,26 +122,26 @@ namespace SerialCom
         private void Receive_Data(String Recdat)//神坑在此
         {
             // A serial chunk can hold only part of a reply, so a marker word whose address and
-            // data fields have not all come waits in receivedd for the next chunk. Any other text
+            // data fields have not all come waits in receivedText for the next chunk. Any other text
             // was read already and is dropped, so an earlier reply is never parsed again.
-            receivedd = (receivedd.Contains("Read") && receivedd.Split('\t', '\n').Length < 4 ? receivedd : "") + Recdat;
+            receivedText = (receivedText.Contains("Read") && receivedText.Split('\t', '\n').Length < 4 ? receivedText : "") + Recdat;
 
             // A reply is read once the line end after its data field has come.
-            if (receivedd.Contains("Read") && receivedd.Split('\t', '\n').Length > 3)
+            if (receivedText.Contains("Read") && receivedText.Split('\t', '\n').Length > 3)
             {
                 Flag_DatUPD = true;
                 // With the fixed prefix removed, the address and data fields land at split index 1
                 // and 2.
-                receivedd = Regex.Replace(receivedd, "6825 SPI Read", "");                   //判断接收位
-                UInt16 Recive_aDDR;
+                receivedText = Regex.Replace(receivedText, "6825 SPI Read", "");                   //判断接收位
+                UInt16 Receive_Addr;
                 Byte Receive_Dat;
-                String[] messages = receivedd.Split('\t', '\n');
+                String[] messages = receivedText.Split('\t', '\n');
                 // Both fields are parsed as hex. For example, "\t0011\t5A\n" gives address 0x11 =
                 // 17 (REG_USERID) and data 0x5A.
-                Recive_aDDR = Convert.ToUInt16(messages[1], 16);
+                Receive_Addr = Convert.ToUInt16(messages[1], 16);
                 Receive_Dat = Convert.ToByte(messages[2], 16);
 
-                CheckIntoData(Recive_aDDR, Receive_Dat); //Write Data to Rere
+                CheckIntoData(Receive_Addr, Receive_Dat); //Write Data to Rere
                 if (Flag_Check)
                 {
                     Check_as = false;
@@ -247,7 +247,7 @@ namespace SerialCom
                         if (Flag_DatUPD)//上电读取
                         {
                             UpData();
-                            if (PowerOn_Checkregiest())
+                            if (PowerOn_CheckRegister())
                             {
                                 PowerOn_DatareadCheck();
                             }
@@ -268,10 +268,10 @@ namespace SerialCom
         /// 接收数据并输出到文本框
         /// </summary>
         /// <param name="recdat">十六进制数据</param>
-        private void Receive_Data2(String Recdat)//神坑在此
+        private void Receive_Version(String Recdat)//神坑在此
         {
             // The version reply is read from this chunk alone, so it adds nothing to the reply text
-            // that Receive_Data keeps in receivedd.
+            // that Receive_Data keeps in receivedText.
             if (Recdat.Contains("%"))                                      //判断接收位
             {
                 Hardware_Version = Regex.Replace(Recdat, "%", "");
@@ -296,12 +296,12 @@ namespace SerialCom
         /// 接收数据并输出到文本框
         /// </summary>
         /// <param name="recdat">十六进制数据</param>
-        private void Receive_Data3(String Recdat)//神坑在此
+        private void Receive_BurnResult(String Recdat)//神坑在此
         {
-            receivedd += Recdat;
+            receivedText += Recdat;
             // This blocks the calling thread for one second before the result text is inspected.
             Thread.Sleep(1000);
-            if (receivedd.Contains("成功"))                     //准进位     //判断接收位
+            if (receivedText.Contains("成功"))                     //准进位     //判断接收位
             {
                 Flag_Burn = false;
                 Btn_rResultChoose(1);
@@ -309,7 +309,7 @@ namespace SerialCom
                 power_off();
                 PrintfData();
             }
-            else if (receivedd.Contains("失败"))                   //No 准进位
+            else if (receivedText.Contains("失败"))                   //No 准进位
             {
                 Flag_Burn = false;
                 Btn_rResultChoose(2);
@@ -386,15 +386,15 @@ namespace SerialCom
                     {
                         // The flags are read on the UI thread, where the actions set them: a
                         // register-tab reply is shown as it came, an awaited burn result goes to
-                        // Receive_Data3 alone, and any other chunk is offered to both parsers.
+                        // Receive_BurnResult alone, and any other chunk is offered to both parsers.
                         if (Flag_Reg)
                             recTBox.AppendText(recData);
                         else if (Flag_Burn)
-                            Receive_Data3(recData);
+                            Receive_BurnResult(recData);
                         else
                         {
                             Receive_Data(recData);
-                            Receive_Data2(recData);
+                            Receive_Version(recData);
                         }
                     });
                 }
@@ -429,9 +429,9 @@ namespace SerialCom
             openBtn.Foreground = new SolidColorBrush(Color.FromArgb(255, 255, 255, 255));
             OpenImage.Source = new BitmapImage(new Uri("image\\Off.png", UriKind.Relative));
             AvailableComCbobox.Background = new SolidColorBrush(Colors.Transparent);
-            AvailableComCbobox.Foreground = new SolidColorBrush(Colock_ChangeString("#FFFFFFFF"));
+            AvailableComCbobox.Foreground = new SolidColorBrush(Color_ChangeString("#FFFFFFFF"));
             ComPortIsOpen = false;
-            Butten_ALLisfalse();
+            Button_ALLisfalse();
             btn_Power.IsEnabled = false;
             AvailableComCbobox.IsEnabled = true;
             GUI_RecTest("\n", false);
@@ -550,23 +550,23 @@ namespace SerialCom
                 WriteTofile[2 + 4 * i] = Mode[i - 1];
                 WriteTofile[3 + 4 * i] = "\r\n";
             }
-            foreach (string wire in WriteTofile) { File_Writetxt += wire; }
+            foreach (string item in WriteTofile) { File_Writetxt += item; }
 
         }
 
         /// <summary>
         /// This parses the layout written by Write_to_file.
         /// </summary>
-        private void Recfile_read(string dddaat)
+        private void Recfile_read(string fileText)
         {
             string[] data = new string[16];
             string[] Mode = new string[16];
-            if (dddaat.Length > 1)
+            if (fileText.Length > 1)
             {
                 // Line endings are normalised so that splitting on tab and newline yields one
                 // field per cell.
-                dddaat = Regex.Replace(dddaat, "\r\n", "\n");
-                String[] messages = dddaat.Split('\t', '\n');
+                fileText = Regex.Replace(fileText, "\r\n", "\n");
+                String[] messages = fileText.Split('\t', '\n');
                 // "Status" and "Data" take fields 0 and 1, so row k sits at fields 2+2k and 3+2k
                 // (row 0 at 2 and 3, row 15 at 32 and 33). The text therefore needs at least 34
                 // fields, and anything after field 33 is ignored. A text with fewer fields, or with
@@ -666,7 +666,7 @@ namespace SerialCom
                 cb_Zdeg();
 
                 //------------------增加可烧录有效位的说明
-                Butten_ALLisfalse();
+                Button_ALLisfalse();
                 Btn_rResultChoose(0);
                 //--------------------------------------
                 if (Flag_MDorAU)
@@ -680,7 +680,7 @@ namespace SerialCom
                 {
                     if (BtnPowerIsOpen)
                     {
-                        Butten_ALListrue();
+                        Button_ALListrue();
                         cb_DIR();
                         cb_UVW();
                         cb_Zplu();
@@ -945,7 +945,7 @@ namespace SerialCom
                     Flag_Reg = false;
                     Flag_SETview = false;
                     //-------------------增加可烧录有效位的说明
-                    Butten_ALListrue();
+                    Button_ALListrue();
                     cb_DIR();
                     cb_UVW();
                     cb_Zplu();
@@ -995,7 +995,7 @@ namespace SerialCom
                     Thread.Sleep(200);
                     Send("$R,P,W,0003,0001,0000#");   //REG_PWD
                     //--------------------------------------------------------
-                    Butten_ALLisfalse();
+                    Button_ALLisfalse();
                     //--------------------------------------------------------
                     GUI_RecTest("\n", true);
                     AddTime_Torectext();
@@ -1032,7 +1032,7 @@ namespace SerialCom
                     Thread.Sleep(200);
                     Send("$R,P,W,0003,0001,0000#");
                     //--------------------------------------------------------
-                    Butten_ALLisfalse();                       //--------------增加可烧录有效位的说明
+                    Button_ALLisfalse();                       //--------------增加可烧录有效位的说明
                     //--------------------------------------------------------
                     GUI_RecTest("\n", true);
                     GUI_RecTest("芯片电源断电！\n", true);

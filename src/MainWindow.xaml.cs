@@ -453,17 +453,17 @@ private void sendClearBtn_Click(object sender, RoutedEventArgs e)
 /// Parses a table in the format written by Write_to_file2: a header "Address\tData" followed by 60
 /// lines of address, tab, data.
 /// </summary>
-private void Recfile_read2(string dddaat)
+private void Recfile_read2(string fileText)
 {
     // A file of zero or one character is treated as empty.
-    if (dddaat.Length > 1)
+    if (fileText.Length > 1)
     {
         // CRLF is turned into LF before splitting. Otherwise every line would leave a stray '\r'
         // token and shift all the indexes.
-        dddaat = Regex.Replace(dddaat, "\r\n", "\n");										//2015.6.11 将回车换行符转成回车符。
+        fileText = Regex.Replace(fileText, "\r\n", "\n");										//2015.6.11 将回车换行符转成回车符。
         // Tokens 0 and 1 are the header, and row k is found at tokens 2+2k (address) and 3+2k
         // (data).
-        string[] strrec = dddaat.Split('\t', '\n');											//2015.6.11 以制表符和换行符为分隔符转为字符串数组。
+        string[] strrec = fileText.Split('\t', '\n');											//2015.6.11 以制表符和换行符为分隔符转为字符串数组。
         // 122 = 2 header tokens + 60 rows × 2. A file saved by this tool ends in a newline, so it
         // splits into 123 tokens; anything after token 121 is ignored.
         if (strrec.Length < 122)
