@@ -108,10 +108,9 @@ namespace SerialCom
 
         private void MDProgramSet()
         {
-            bool passBool = false;
             // Every state change below depends on this dialog succeeding; a rejected entry leaves
             // the window in its current mode.
-            passBool = FunctionAdd_Password("123456");
+            bool passBool = FunctionAdd_Password("123456");
 
             if (passBool)
             {

@@ -372,10 +372,10 @@ namespace SerialCom
             try
             {
                 ComPort.PortName = AvailableComCbobox.SelectedValue.ToString();
-                ComPort.BaudRate = Convert.ToInt32(115200);
-                ComPort.Parity = (System.IO.Ports.Parity)(Convert.ToInt32(0));
-                ComPort.DataBits = Convert.ToInt32(8);
-                ComPort.StopBits = (System.IO.Ports.StopBits)(Convert.ToInt32(1));
+                ComPort.BaudRate = 115200;
+                ComPort.Parity = System.IO.Ports.Parity.None;
+                ComPort.DataBits = 8;
+                ComPort.StopBits = System.IO.Ports.StopBits.One;
                 ComPort.Open();
             }
             catch
@@ -498,14 +498,11 @@ namespace SerialCom
         private void ComSend(object obj)
         {
             Byte[] buffer = null;
-            string Rectext;
             lock (this)
             {
                 Sending = true;
                 #region======发送数据===
-                buffer = null;
-                Rectext = SendSet.SendSetData;
-                buffer = Encoding.Default.GetBytes(Rectext);
+                buffer = Encoding.Default.GetBytes(SendSet.SendSetData);
                 try
                 {
                     int count = buffer.Length / 1000;
@@ -809,7 +806,7 @@ namespace SerialCom
             {
                 ReZero = ((uint)((Read_ChipData[0] * 1024
                     + (Read_ChipData[1] >> 2) * 16
-                    + (int)(Read_ChipData[2] / 16)) * 360)) / 262144f;//重新读取零位角度
+                    + Read_ChipData[2] / 16) * 360)) / 262144f;//重新读取零位角度
                 ReCheckZero = Math.Abs(Zero_Counts * 360.0 / 4096.0 - ReZero);//比较大小
                 if ((ReCheckZero >= 0.5) & (ReCheckZero <= 359.5))
                 {
@@ -995,7 +992,7 @@ namespace SerialCom
 
             Read_Zdeg = ((uint)((UI_PrintfData[0] * 1024
                 + (UI_PrintfData[1] >> 2) * 16
-                + (int)(UI_PrintfData[2] / 16)) * 360)) / 262144f;
+                + UI_PrintfData[2] / 16) * 360)) / 262144f;
             Read_ABZ = (uint)(UI_PrintfData[6] & 0x0f) * 256 + UI_PrintfData[7] + 1;
             Read_UVW = (uint)((UI_PrintfData[6] & 0xf0) / 16) + 1;
             MTP_PAGE = (ushort)(UI_PrintfData[12] & 0x0f);
@@ -1004,22 +1001,13 @@ namespace SerialCom
 
         private bool PowerOn_CheckRegister()
         {
-            byte checkdat_1 = 0, checkdat_2 = 0;
-            byte checkdat_3 = 0, checkdat_4 = 0;
-
-            checkdat_1 = Read_ChipID;
-            checkdat_2 = Read_OtherCheckData[0];
-            checkdat_3 = Read_OtherCheckData[1];
-            checkdat_4 = Read_OtherCheckData[2];
-
-
-            if (((checkdat_1 & 0x81) == 0x81) && (checkdat_1 != 0xff))
+            if (((Read_ChipID & 0x81) == 0x81) && (Read_ChipID != 0xff))
             {
-                if ((checkdat_2 & 0x0f) == 0x04)
+                if ((Read_OtherCheckData[0] & 0x0f) == 0x04)
                 {
-                    if ((checkdat_3 & 0x1f) == 0x18)
+                    if ((Read_OtherCheckData[1] & 0x1f) == 0x18)
                     {
-                        if ((checkdat_4 & 0xf7) == 0x11)
+                        if ((Read_OtherCheckData[2] & 0xf7) == 0x11)
                         {
                             return true;
 

@@ -62,7 +62,7 @@ namespace SerialCom
                     btn_Power.Background = im;
 
                 }
-                catch (System.Exception ex)                                      //当异常时，返回异常信息，没捕获到异常的不会返回
+                catch (System.Exception)                                      //当异常时，返回异常信息，没捕获到异常的不会返回
                 {
                     MessageBox.Show("数据发送异常！", "错误");
                     return;
@@ -189,7 +189,7 @@ namespace SerialCom
                     Hex_ZN = 0x80;
                     Hex_UVW = (byte)(Hex_GUIData[5] | Hex_ZN);
                     Hex_GUIData[4] = (byte)(Hex_GUIData[4] | (0x80));
-                    Hex_GUIData[5] = (byte)(Hex_UVW);
+                    Hex_GUIData[5] = Hex_UVW;
                     Hex_GUIData[6] = (byte)(((ABZ1_tt >> 8) & 0x0f) | (Hex_GUIData[6] & (0xf0)));
                     Hex_GUIData[7] = (byte)(ABZ1_tt & 0xff);
                     SEND_DATA_EN[1] = true;
@@ -208,12 +208,10 @@ namespace SerialCom
             if (Cb_Zplu.IsChecked == true)
             {
                 Flag_DataCheck[4] = true;
-                string Zpulse = tb_Zpulse.Text;
-
 
                 // The case strings must match the combo box text exactly. Any other value makes
                 // the whole build return 0, so nothing is written.
-                switch (Zpulse)
+                switch (tb_Zpulse.Text)
                 {
                     case "1 LSB":
                         Hex_ZWID = 0x00;
@@ -249,9 +247,8 @@ namespace SerialCom
             if (Cb_DIR.IsChecked == true)
             {
                 Flag_DataCheck[3] = true;
-                string DIR = tb_DIR.Text;
 
-                switch (DIR)
+                switch (tb_DIR.Text)
                 {
                     case "逆时针":
                         Hex_DIR = 0x00;
@@ -292,9 +289,8 @@ namespace SerialCom
             if (Cb_BW.IsChecked == true)
             {
                 Flag_DataCheck[11] = true;
-                string BW = tb_BW.Text;
 
-                switch (BW)
+                switch (tb_BW.Text)
                 {
                     case "默认值":
                         Hex_BW = 0x00;
@@ -316,9 +312,8 @@ namespace SerialCom
             if (Cb_HYST.IsChecked == true)
             {
                 Flag_DataCheck[12] = true;
-                string HYST = tb_HYST.Text;
 
-                switch (HYST)
+                switch (tb_HYST.Text)
                 {
                     case "1 LSB":
                         Hex_HYST = 0x00;
@@ -460,7 +455,7 @@ namespace SerialCom
                     Flag_SELAngle = true;
 
                 }
-                catch (System.Exception ex)                                        //当异常时，返回异常信息，没捕获到异常的不会返回
+                catch (System.Exception)                                        //当异常时，返回异常信息，没捕获到异常的不会返回
                 {
                     MessageBox.Show("发送数据异常", "错误");
                 }
@@ -650,8 +645,7 @@ namespace SerialCom
         {
             if (!string.IsNullOrEmpty(tb_zero_of.Text))                         //不为空判断
             {
-                string zero_of_in = Convert.ToString(tb_zero_of.Text);
-                if (double.TryParse(zero_of_in, out ZERO_POS_Offset) == true)
+                if (double.TryParse(tb_zero_of.Text, out ZERO_POS_Offset) == true)
                 {
                     if (ZERO_POS_Offset > -360 && ZERO_POS_Offset < 360)
                         ZERO_POS_Offset = Convert.ToDouble(tb_zero_of.Text);
@@ -807,7 +801,7 @@ namespace SerialCom
                         Read_Count = 2;
                         Vo_Read_ChipData();
                     }
-                    catch (System.Exception ex)                                      //当异常时，返回异常信息，没捕获到异常的不会返回
+                    catch (System.Exception)                                      //当异常时，返回异常信息，没捕获到异常的不会返回
                     {
                         MessageBox.Show("数据发送异常！", "错误");
                         return;
@@ -1030,7 +1024,7 @@ namespace SerialCom
                     LabPower.Foreground = new SolidColorBrush(tc);
                     Com_Close();
                 }
-                catch (System.Exception ex)                                        //当异常时，返回异常信息，没捕获到异常的不会返回
+                catch (System.Exception)                                        //当异常时，返回异常信息，没捕获到异常的不会返回
                 {
                     MessageBox.Show("数据 错误！", "错误");
 
@@ -1082,7 +1076,7 @@ namespace SerialCom
 
 
                 }
-                catch (System.Exception ex)                                        //当异常时，返回异常信息，没捕获到异常的不会返回
+                catch (System.Exception)                                        //当异常时，返回异常信息，没捕获到异常的不会返回
                 {
                     MessageBox.Show("数据发送异常！", "错误");
                     return;

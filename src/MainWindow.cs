@@ -372,7 +372,6 @@ namespace SerialCom
         /// </summary>
         private void ComRec()
         {
-            int con = 0;
             while (true)
             {
 
@@ -426,7 +425,7 @@ namespace SerialCom
         private void SetAfterClose()
         {
             openBtn.Content = "连接编程器";
-            openBtn.Foreground = new SolidColorBrush(Color.FromArgb(255, 255, 255, 255));
+            openBtn.Foreground = new SolidColorBrush(Colors.White);
             OpenImage.Source = new BitmapImage(new Uri("image\\Off.png", UriKind.Relative));
             AvailableComCbobox.Background = new SolidColorBrush(Colors.Transparent);
             AvailableComCbobox.Foreground = new SolidColorBrush(Color_ChangeString("#FFFFFFFF"));
@@ -470,7 +469,6 @@ namespace SerialCom
         {
             comList.Clear();
             AvailableComCbobox.DisplayMemberPath = "com1";
-            ports = new string[SerialPort.GetPortNames().Length];
             ports = SerialPort.GetPortNames();
             // With no ports found, comList is emptied and ItemsSource is left untouched.
             if (ports.Length > 0)
@@ -517,22 +515,22 @@ namespace SerialCom
             data[14] = Convert.ToString(Cb_HYST.IsChecked);
             data[15] = Convert.ToString(Cb_CALFREQ.IsChecked);
 
-            Mode[0] = Convert.ToString(tb_UVW.Text);
-            Mode[1] = Convert.ToString(tb_UorA.Text);
-            Mode[2] = Convert.ToString(tb_UVW.Text);
-            Mode[3] = Convert.ToString(tb_zero_po.Text);
-            Mode[4] = Convert.ToString(tb_zero_of.Text);
-            Mode[5] = Convert.ToString(tb_DIR.Text);
-            Mode[6] = Convert.ToString(tb_Zpulse.Text);
-            Mode[7] = Convert.ToString(tb_ZEDGE.Text);
-            Mode[8] = Convert.ToString(tb_ZPHASE.Text);
-            Mode[9] = Convert.ToString(tb_USERID.Text);
-            Mode[10] = Convert.ToString(tb_PWM_SEL.Text);
-            Mode[11] = Convert.ToString(tb_PWM_FQ.Text);
-            Mode[12] = Convert.ToString(tb_PWM_POL.Text);
-            Mode[13] = Convert.ToString(tb_BW.Text);
-            Mode[14] = Convert.ToString(tb_HYST.Text);
-            Mode[15] = Convert.ToString(tb_CALFREQ.Text);
+            Mode[0] = tb_UVW.Text;
+            Mode[1] = tb_UorA.Text;
+            Mode[2] = tb_UVW.Text;
+            Mode[3] = tb_zero_po.Text;
+            Mode[4] = tb_zero_of.Text;
+            Mode[5] = tb_DIR.Text;
+            Mode[6] = tb_Zpulse.Text;
+            Mode[7] = tb_ZEDGE.Text;
+            Mode[8] = tb_ZPHASE.Text;
+            Mode[9] = tb_USERID.Text;
+            Mode[10] = tb_PWM_SEL.Text;
+            Mode[11] = tb_PWM_FQ.Text;
+            Mode[12] = tb_PWM_POL.Text;
+            Mode[13] = tb_BW.Text;
+            Mode[14] = tb_HYST.Text;
+            Mode[15] = tb_CALFREQ.Text;
 
             File_Writetxt = "";
             WriteTofile[0] = "Status";
@@ -632,13 +630,13 @@ namespace SerialCom
                 tb_UVW.Text = Mode[2];
                 tb_zero_po.Text = Mode[3];
                 tb_zero_of.Text = Mode[4];
-                tb_DIR.Text = Convert.ToString(Mode[5]);
+                tb_DIR.Text = Mode[5];
                 tb_Zpulse.Text = Mode[6];
                 tb_ZEDGE.Text = Mode[7];
                 tb_ZPHASE.Text = Mode[8];
                 tb_USERID.Text = Mode[9];
                 tb_PWM_SEL.Text = Mode[10];
-                tb_PWM_FQ.Text = Convert.ToString(Mode[11]);
+                tb_PWM_FQ.Text = Mode[11];
                 tb_PWM_POL.Text = Mode[12];
                 tb_BW.Text = Mode[13];
                 tb_HYST.Text = Mode[14];
