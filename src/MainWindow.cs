@@ -366,7 +366,7 @@ namespace SerialCom
         }
 
 
-        //--------------------------接收数据返回GUI---11
+        //--------------------------接收数据返回GUI
         /// <summary>
         /// 接收线程涵数，把接收线程的执行放到一个线程，否则UI会堵塞
         /// </summary>
@@ -407,7 +407,7 @@ namespace SerialCom
         /// </summary>
         /// <param name="action"></param>
         /// 
-        //-------------------执行操作主UI线程-------------113
+        //-------------------执行操作主UI线程
         private void UIAction(Action action)
         {
             // A dispatcher context is installed on the calling thread each time, so Post always
@@ -421,7 +421,6 @@ namespace SerialCom
         /// 设置串口关闭时的GUI样式
         /// </summary>
         /// 
-        //-----------------------------------GUI--------  5
         private void SetAfterClose()
         {
             openBtn.Content = "连接编程器";
@@ -442,7 +441,6 @@ namespace SerialCom
         /// 串口意外断开
         /// </summary>
         /// 
-        //----------------------------------------GUI------6
         private void SetComLose()
         {
             autoSendTick.Stop();
@@ -458,13 +456,11 @@ namespace SerialCom
             SetAfterClose();
         }
 
-        //-------------------ComPort-----21
         private void AvailableComCbobox_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             GetPort();
         }
 
-        //-------------------ComPort-----22
         private void GetPort()
         {
             comList.Clear();
@@ -485,13 +481,13 @@ namespace SerialCom
             }
         }
 
-        //--------------------------文件读写 ---31
+        //--------------------------文件读写
         private void recClearBtn_Click(object sender, RoutedEventArgs e)
         {
             recTBox.Clear();
         }
 
-        //-------------------状态栏-----41sta
+        //-------------------状态栏
         private void Write_to_file()
         {
             // Each of the 16 rows pairs a checkbox state with its text box value.
@@ -704,7 +700,7 @@ namespace SerialCom
 
         }
 
-        //文件打开状态栏-----------------------------------------GUI-----41
+        //文件打开状态栏
         private void FileOpen(object sender, ExecutedRoutedEventArgs e)
         {
             var openFile = new OpenFileDialog();
@@ -724,7 +720,7 @@ namespace SerialCom
             }
         }
 
-        //文件保存状态栏-----------42
+        //文件保存状态栏
         private void FileSave(object sender, RoutedEventArgs e)
         {
             SerialComWindow.SaveModWindow infoWindow = new SerialComWindow.SaveModWindow();
@@ -752,7 +748,7 @@ namespace SerialCom
             SaveOld();
         }
 
-        private void SaveNew()//---45
+        private void SaveNew()
         {
             Write_to_file();
             if (File_Writetxt.Length <= 27)
@@ -781,7 +777,7 @@ namespace SerialCom
             }
         }
 
-        private void SaveOld()//---46
+        private void SaveOld()
         {
             Write_to_file();
             if (File_Writetxt.Length <= 27)
@@ -808,8 +804,6 @@ namespace SerialCom
                 }
             }
         }
-
-        //GUI---43
 
         private void info_click(object sender, RoutedEventArgs e)
         {
