@@ -101,9 +101,9 @@ namespace SerialCom
                 power_off();
                 Btn_rResultChoose(0);
             }
-            GUI_RecTest("\n", false);
+            GUI_RecText("\n", false);
             AddTime_Torectext();
-            GUI_RecTest("进入自动编程界面！\n", true);
+            GUI_RecText("进入自动编程界面！\n", true);
         }
 
         private void MDProgramSet()
@@ -126,9 +126,9 @@ namespace SerialCom
                 // automatic mode, so neither mode starts with the chip still powered.
                 power_off();
                 Btn_rResultChoose(0);
-                GUI_RecTest("\n", false);
+                GUI_RecText("\n", false);
                 AddTime_Torectext();
-                GUI_RecTest("进入手动调试界面！\n", true);
+                GUI_RecText("进入手动调试界面！\n", true);
             }
         }
 

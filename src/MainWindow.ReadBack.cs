@@ -180,7 +180,7 @@ namespace SerialCom
 
         private void AddTime_Torectext()
         {
-            GUI_RecTest(DateTime.Now.ToString("--HH:mm:ss--\n"), true);
+            GUI_RecText(DateTime.Now.ToString("--HH:mm:ss--\n"), true);
        
         }
 
@@ -307,8 +307,8 @@ namespace SerialCom
             Button_ALLisfalse();             
             btn_Power.IsEnabled = false;
             ComPort.DataReceived +=  ComReceive;
-            System.Threading.Thread startlisen = new System.Threading.Thread(ComRec);
-            startlisen.Start();
+            System.Threading.Thread startListen = new System.Threading.Thread(ComRec);
+            startListen.Start();
         }
   
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
@@ -342,9 +342,9 @@ namespace SerialCom
             AvailableComCbobox.IsEnabled = false;
            
             //==============换行显示==============
-            GUI_RecTest("\n", false);//换行更新
+            GUI_RecText("\n", false);//换行更新
             AddTime_Torectext();//换行更新
-            GUI_RecTest("确认编程产品型号:MT6816\n设置通信模式:SPI四线制\n设置编程电压:3.3V\n编程器已连接\n等待编程...\n", true);
+            GUI_RecText("确认编程产品型号:MT6816\n设置通信模式:SPI四线制\n设置编程电压:3.3V\n编程器已连接\n等待编程...\n", true);
                       
 
             if (Flag_MDorAU) //手动模式按键初始化//更新
@@ -465,9 +465,9 @@ namespace SerialCom
             }
         }
 
-        private void GUI_RecTest(string gtext, bool gCount)//文本框更新
+        private void GUI_RecText(string gtext, bool toRecText)//文本框更新
         {
-            if (gCount)
+            if (toRecText)
             {
                 UIAction(() => recText.AppendText(gtext));
             }
@@ -539,7 +539,7 @@ namespace SerialCom
         }
         private void ReadData_ABZ()
         {
-            GUI_RecTest("ABZ分辨率: " + Convert.ToString(Read_ABZ) + "\n\n", true);
+            GUI_RecText("ABZ分辨率: " + Convert.ToString(Read_ABZ) + "\n\n", true);
             if (Flag_SETview)//配置芯片读值更新
             {
                 tb_UorA.SelectedValue = "AB(1~1024)";
@@ -554,7 +554,7 @@ namespace SerialCom
             {
                 if ((UI_PrintfData[5] & 0x80) == 0x80)
                 {
-                    GUI_RecTest("UVW极对数: " + Convert.ToString(Read_UVW) + "\n\n", true);
+                    GUI_RecText("UVW极对数: " + Convert.ToString(Read_UVW) + "\n\n", true);
                     recScrol.ScrollToBottom();
                     if (Flag_SETview) //配置芯片读值更新
                     {
@@ -565,7 +565,7 @@ namespace SerialCom
                 }
                 else
                 {
-                    GUI_RecTest("UVW极对数: " + Convert.ToString(Read_UVW) + "\n\n", true);
+                    GUI_RecText("UVW极对数: " + Convert.ToString(Read_UVW) + "\n\n", true);
                     recScrol.ScrollToBottom();
                     if (Flag_SETview) //配置芯片读值更新
                     {
@@ -583,74 +583,74 @@ namespace SerialCom
 
         private void ReadData_ZPLU()//读取Z脉冲宽度
         {
-            GUI_RecTest("Z脉冲宽度: ", true);
+            GUI_RecText("Z脉冲宽度: ", true);
             switch (UI_PrintfData[8] & 0x70)
             {
                 case 0x00:
-                    GUI_RecTest("1 LSB", true);
+                    GUI_RecText("1 LSB", true);
                     if (Flag_SETview) //配置芯片读值更新
                     {
                         tb_Zpulse.SelectedValue = "1 LSB";
                     }
                     break;
                 case 0x10:
-                    GUI_RecTest("2 LSB", true);
+                    GUI_RecText("2 LSB", true);
                     if (Flag_SETview) //配置芯片读值更新
                     {
                         tb_Zpulse.SelectedValue = "2 LSB";
                     }
                     break;
                 case 0x20:
-                    GUI_RecTest("4 LSB", true);
+                    GUI_RecText("4 LSB", true);
                     if (Flag_SETview) //配置芯片读值更新
                     {
                         tb_Zpulse.SelectedValue = "4 LSB";
                     }
                     break;
                 case 0x30:
-                    GUI_RecTest("8 LSB", true);
+                    GUI_RecText("8 LSB", true);
                     if (Flag_SETview) //配置芯片读值更新
                     {
                         tb_Zpulse.SelectedValue = "8 LSB";
                     }
                     break;
                 case 0x40:
-                    GUI_RecTest("12 LSB", true);
+                    GUI_RecText("12 LSB", true);
                     if (Flag_SETview) //配置芯片读值更新
                     {
                         tb_Zpulse.SelectedValue = "12 LSB";
                     }
                     break;
                 case 0x50:
-                    GUI_RecTest("16 LSB", true);
+                    GUI_RecText("16 LSB", true);
                     if (Flag_SETview) //配置芯片读值更新
                     {
                         tb_Zpulse.SelectedValue = "16 LSB";
                     }
                     break;
                 case 0x60:
-                    GUI_RecTest("180°", true);
+                    GUI_RecText("180°", true);
                     if (Flag_SETview) //配置芯片读值更新
                     {
                         tb_Zpulse.SelectedValue = "180°";
                     }
                     break;
                 case 0x70:
-                    GUI_RecTest("1 LSB", true);
+                    GUI_RecText("1 LSB", true);
                     if (Flag_SETview) //配置芯片读值更新
                     {
                         tb_Zpulse.SelectedValue = "1 LSB";
                     }
                     break;
             }
-            GUI_RecTest("\n\n", true);
+            GUI_RecText("\n\n", true);
         }
 
         private void ReadData_DIR()//旋转方向
         {
             if ((UI_PrintfData[3] & 0x80) == 0x80)
             {
-                GUI_RecTest("磁铁旋转方向: 顺时针\n\n", true);
+                GUI_RecText("磁铁旋转方向: 顺时针\n\n", true);
                 if (Flag_SETview) //配置芯片读值更新
                 {
                     tb_DIR.SelectedValue = "顺时针";
@@ -658,7 +658,7 @@ namespace SerialCom
             }
             else
             {
-                GUI_RecTest("磁铁旋转方向: 逆时针\n" + "\n", true);
+                GUI_RecText("磁铁旋转方向: 逆时针\n" + "\n", true);
                 if (Flag_SETview) //配置芯片读值更新
                 {
                     tb_DIR.SelectedValue = "逆时针";
@@ -670,7 +670,7 @@ namespace SerialCom
         {
             if ((UI_PrintfData[14] & 0x80) == 0x80)
             {
-                GUI_RecTest("PWM输出频率: 500Hz\n\n", true);
+                GUI_RecText("PWM输出频率: 500Hz\n\n", true);
                 if (Flag_SETview) //配置芯片读值更新
                 {
                     tb_PWM_FQ.SelectedValue = "500Hz";
@@ -678,7 +678,7 @@ namespace SerialCom
             }
             else
             {
-                GUI_RecTest("PWM输出频率: 1000Hz\n\n", true);
+                GUI_RecText("PWM输出频率: 1000Hz\n\n", true);
                 if (Flag_SETview) //配置芯片读值更新
                 {
                     tb_PWM_FQ.SelectedValue = "1000Hz";
@@ -688,25 +688,25 @@ namespace SerialCom
 
         private void ReadData_BW()
         {
-            GUI_RecTest("芯片带宽: ", true);
+            GUI_RecText("芯片带宽: ", true);
             switch (UI_PrintfData[11] & 0x3F)
             {
                 case 0x00:
-                    GUI_RecTest("默认值", true);
+                    GUI_RecText("默认值", true);
                     if (Flag_SETview) //配置芯片读值更新
                     {
                         tb_BW.SelectedValue = "默认值";
                     }
                     break;
                 case 0x36:
-                    GUI_RecTest("中等值", true);
+                    GUI_RecText("中等值", true);
                     if (Flag_SETview) //配置芯片读值更新
                     {
                         tb_BW.SelectedValue = "中等值";
                     }
                     break;
                 case 0x24:
-                    GUI_RecTest("快速值", true);
+                    GUI_RecText("快速值", true);
                     if (Flag_SETview) //配置芯片读值更新
                     {
                         tb_BW.SelectedValue = "快速值";
@@ -715,84 +715,84 @@ namespace SerialCom
                 default:
                     break;
             }
-            GUI_RecTest("\n\n", true);
+            GUI_RecText("\n\n", true);
         }
 
         private void ReadData_HYST()//读取芯片磁滞
         {
-            GUI_RecTest("芯片磁滞: ", true);
+            GUI_RecText("芯片磁滞: ", true);
             switch (((UI_PrintfData[8] & 0x80) >> 5) | ((UI_PrintfData[10] & 0xC0) >> 6))
             {
                 case 0:
-                    GUI_RecTest("1 LSB", true);
+                    GUI_RecText("1 LSB", true);
                     if (Flag_SETview) //配置芯片读值更新
                     {
                         tb_HYST.SelectedValue = "1 LSB";
                     }
                     break;
                 case 1:
-                    GUI_RecTest("2 LSB", true);
+                    GUI_RecText("2 LSB", true);
                     if (Flag_SETview) //配置芯片读值更新
                     {
                         tb_HYST.SelectedValue = "2 LSB";
                     }
                     break;
                 case 2:
-                    GUI_RecTest("4 LSB", true);
+                    GUI_RecText("4 LSB", true);
                     if (Flag_SETview) //配置芯片读值更新
                     {
                         tb_HYST.SelectedValue = "4 LSB";
                     }
                     break;
                 case 3:
-                    GUI_RecTest("8 LSB", true);
+                    GUI_RecText("8 LSB", true);
                     if (Flag_SETview) //配置芯片读值更新
                     {
                         tb_HYST.SelectedValue = "8 LSB";
                     }
                     break;
                 case 4:
-                    GUI_RecTest("0 LSB", true);
+                    GUI_RecText("0 LSB", true);
                     if (Flag_SETview) //配置芯片读值更新
                     {
                         tb_HYST.SelectedValue = "0 LSB";
                     }
                     break;
                 case 5:
-                    GUI_RecTest("0.25 LSB", true);
+                    GUI_RecText("0.25 LSB", true);
                     if (Flag_SETview) //配置芯片读值更新
                     {
                         tb_HYST.SelectedValue = "0.25 LSB";
                     }
                     break;
                 case 6:
-                    GUI_RecTest("0.5 LSB", true);
+                    GUI_RecText("0.5 LSB", true);
                     if (Flag_SETview) //配置芯片读值更新
                     {
                         tb_HYST.SelectedValue = "0.5 LSB";
                     }
                     break;
                 case 7:
-                    GUI_RecTest("1 LSB", true);
+                    GUI_RecText("1 LSB", true);
                     if (Flag_SETview) //配置芯片读值更新
                     {
                         tb_HYST.SelectedValue = "1 LSB";
                     }
                     break;
             }
-            GUI_RecTest("\n\n", true);
+            GUI_RecText("\n\n", true);
         }
 
         private void ReadData_Zero()
         {
-            GUI_RecTest("磁铁当前位置: " + Read_Zdeg.ToString("f3") + "\n\n", true);
+            GUI_RecText("磁铁当前位置: " + Read_Zdeg.ToString("f3") + "\n\n", true);
 
             tb_zero_po.Text = Read_Zdeg.ToString("f3");//当前原始角度值
         }
 
         private void Show_ERRInfo(string information, bool ShowBox)//打印异常信息
         {
-            GUI_RecTest(information, true);
+            GUI_RecText(information, true);
             if (ShowBox)
                 System.Windows.MessageBox.Show(information);
         }
@@ -884,12 +884,12 @@ namespace SerialCom
         {           
             if (Flag_MDorAU)//手动不打印时间
             {    
-                GUI_RecTest("\n------------------------\n", true);
+                GUI_RecText("\n------------------------\n", true);
             }
             else
             {
                 AddTime_Torectext();
-                GUI_RecTest("\n------------------------\n\n", true);
+                GUI_RecText("\n------------------------\n\n", true);
             }
             ReadData_UVW();
             ReadData_ZPLU();
@@ -900,41 +900,41 @@ namespace SerialCom
             ReadData_PWMFQ();
             if (MTP_PAGE >= 0x08)//读取已编程次数
             {
-                GUI_RecTest("剩余可编程次数 0\n", true);
+                GUI_RecText("剩余可编程次数 0\n", true);
                 lab_MPP.Content = 0;
             }
             else if ((MTP_PAGE < 0x08) && (MTP_PAGE >= 0x04))
             {
-                GUI_RecTest("剩余可编程次数 1\n", true);
+                GUI_RecText("剩余可编程次数 1\n", true);
                 lab_MPP.Content = 1;
             }
             else if ((MTP_PAGE < 0x04) && (MTP_PAGE >= 0x02))
             {
-                GUI_RecTest("剩余可编程次数 2\n", true);
+                GUI_RecText("剩余可编程次数 2\n", true);
                 lab_MPP.Content = 2;
             }
             else if ((MTP_PAGE < 0x02) && (MTP_PAGE >= 0x01))
             {
-                GUI_RecTest("剩余可编程次数 3\n", true);
+                GUI_RecText("剩余可编程次数 3\n", true);
                 lab_MPP.Content = 3;
             }
             else if (MTP_PAGE < 0x01)
             {
-                GUI_RecTest("剩余可编程次数 4\n", true);
+                GUI_RecText("剩余可编程次数 4\n", true);
                 lab_MPP.Content = 4;
             }
             else
             {
-                GUI_RecTest("剩余可编程次数 0\n", true);
+                GUI_RecText("剩余可编程次数 0\n", true);
                 lab_MPP.Content = 0;
             }
             if (Flag_MDorAU)
             {
-                GUI_RecTest("------------------------\n", true);
+                GUI_RecText("------------------------\n", true);
             }
             else
             {
-                GUI_RecTest("\n------------------------\n", true);
+                GUI_RecText("\n------------------------\n", true);
             }
            
             recScrol.ScrollToBottom();

@@ -28,9 +28,9 @@ namespace SerialCom
                 try                                                                   //捕获本次异常错误
                 {
                     System.Threading.Thread.Sleep(100);
-                    GUI_RecTest("\n", false);
+                    GUI_RecText("\n", false);
                     AddTime_Torectext();
-                    GUI_RecTest("芯片电源上电！\n", true);
+                    GUI_RecText("芯片电源上电！\n", true);
                     Btn_rResultChoose(0);
                     Send("$R,P,W,0003,0001,0003#");
                     System.Threading.Thread.Sleep(200);
@@ -762,7 +762,7 @@ namespace SerialCom
         {
             int CC = 0;
             int yy = 0;
-            GUI_RecTest("芯片写入数据...", true);
+            GUI_RecText("芯片写入数据...", true);
 
             for (CC = 0; CC < 16; CC++)
             {
@@ -780,7 +780,7 @@ namespace SerialCom
                             {
                                 Send("$C,S,W,6816," + SEND_ADDR_HEX[yy] + "," + SEND_DATA_HEX[yy] + "#");
                                 System.Threading.Thread.Sleep(100);
-                                GUI_RecTest(".", true);
+                                GUI_RecText(".", true);
                             }
 
 
@@ -790,7 +790,7 @@ namespace SerialCom
                             SEND_DATA_HEX[6] = String.Format("{0:X4}", Hex_Zero);
                             Send("$Z,E,R,6816,FFFF," + SEND_DATA_HEX[6] + "#");
                             System.Threading.Thread.Sleep(200);
-                            GUI_RecTest(".", true);
+                            GUI_RecText(".", true);
                         }
 
                         System.Threading.Thread.Sleep(300);     //写寄存器延时
@@ -808,7 +808,7 @@ namespace SerialCom
                     }
                 else
                 {
-                    GUI_RecTest("\n烧录参数配置异常！\n请确认烧录参数配置！", true);
+                    GUI_RecText("\n烧录参数配置异常！\n请确认烧录参数配置！", true);
                     // In auto mode a bad configuration also marks the result as failed and powers
                     // the chip off.
                     if (Flag_MDorAU == true)
@@ -842,7 +842,7 @@ namespace SerialCom
             uvw_textchange();
             zero_of_textchange();
             Btn_rResultChoose(0);
-            GUI_RecTest("\n", false);
+            GUI_RecText("\n", false);
 
             // In auto mode, power_on is the only call in this path. All buttons except write are
             // disabled.
@@ -853,7 +853,7 @@ namespace SerialCom
                  power_on();
                     Button_ALLisfalse();
                     btn_write.IsEnabled = true;
-                GUI_RecTest("\n", true);
+                GUI_RecText("\n", true);
 
             }
             else
@@ -1013,9 +1013,9 @@ namespace SerialCom
                     System.Threading.Thread.Sleep(200);
                     Send("$R,P,W,0003,0001,0000#");
                     Button_ALLisfalse();
-                    GUI_RecTest("\n", false);
+                    GUI_RecText("\n", false);
                     AddTime_Torectext();
-                    GUI_RecTest("芯片电源断电！\n", true);
+                    GUI_RecText("芯片电源断电！\n", true);
                     BtnPowerIsOpen = false;
 
                     Flag_Reg = false;
@@ -1043,7 +1043,7 @@ namespace SerialCom
 
         private void btn_Read_Click(object sender, RoutedEventArgs e)
         {
-            GUI_RecTest("\n", false);
+            GUI_RecText("\n", false);
             Flag_SELAngle = false;
             Flag_Reg = false;
             Flag_SETview = true;
@@ -1069,7 +1069,7 @@ namespace SerialCom
             {
                 try                                                                   //捕获本次异常错误
                 {
-                    GUI_RecTest("\n", false);
+                    GUI_RecText("\n", false);
                     AddTime_Torectext();
                     Send("$C,S,R,6816,0113,FFFF#");
                     System.Threading.Thread.Sleep(200);

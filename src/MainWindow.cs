@@ -108,7 +108,7 @@ namespace SerialCom
                     Flag_ReadUpdata[12] = true;
                     break;
                 case 275://0x113 自校准结果 [7:6]
-                    GUI_RecTest("自校准结果: 0x" + Read_Data.ToString("X2") + "  [7:6] = " + ((Read_Data >> 6) & 0x03) + "\n", true);
+                    GUI_RecText("自校准结果: 0x" + Read_Data.ToString("X2") + "  [7:6] = " + ((Read_Data >> 6) & 0x03) + "\n", true);
                     break;
                 default:
                     break;
@@ -178,7 +178,7 @@ namespace SerialCom
                             if (Check_Program_Mcu())
                             {
                                 UpData();
-                                GUI_RecTest("\n\n写入数据校验通过！\n\n芯片数据烧录...\n\n", true);
+                                GUI_RecText("\n\n写入数据校验通过！\n\n芯片数据烧录...\n\n", true);
                                 if (ComPort.IsOpen)
                                 {
                                     try
@@ -212,7 +212,7 @@ namespace SerialCom
                                 // On a verify mismatch the result is marked as failed (state 2)
                                 // and the chip is powered down before the message box blocks.
                                 Thread.Sleep(50);
-                                GUI_RecTest("\n\n数据写入异常！\n", true);
+                                GUI_RecText("\n\n数据写入异常！\n", true);
                                 Btn_rResultChoose(2);
                                 power_off();
                                 MessageBox.Show("\n\n数据写入异常！\n");
@@ -305,7 +305,7 @@ namespace SerialCom
             {
                 Flag_Burn = false;
                 Btn_rResultChoose(1);
-                GUI_RecTest("数据烧录成功！\n", true);
+                GUI_RecText("数据烧录成功！\n", true);
                 power_off();
                 PrintfData();
             }
@@ -313,7 +313,7 @@ namespace SerialCom
             {
                 Flag_Burn = false;
                 Btn_rResultChoose(2);
-                GUI_RecTest("芯片烧录失败，请检查端口连接及可用烧录次数！\n", true);
+                GUI_RecText("芯片烧录失败，请检查端口连接及可用烧录次数！\n", true);
                 power_off();
                 MessageBox.Show("芯片烧录失败，请检查端口连接及可用烧录次数！\n");
             }
@@ -432,9 +432,9 @@ namespace SerialCom
             Button_ALLisfalse();
             btn_Power.IsEnabled = false;
             AvailableComCbobox.IsEnabled = true;
-            GUI_RecTest("\n", false);
+            GUI_RecText("\n", false);
             AddTime_Torectext();
-            GUI_RecTest("编程器已断开！\n", true);
+            GUI_RecText("编程器已断开！\n", true);
         }
 
         /// <summary>
@@ -791,7 +791,7 @@ namespace SerialCom
                 saveFile.Filter = "TXT文本|*.txt";
                 if (saveFile.ShowDialog() == true)
                 {
-                    GUI_RecTest(File_Writetxt.Length.ToString(), false);
+                    GUI_RecText(File_Writetxt.Length.ToString(), false);
                     try
                     {
                         System.IO.File.AppendAllText(saveFile.FileName, File_Writetxt);
@@ -925,9 +925,9 @@ namespace SerialCom
             {
                 try
                 {
-                    GUI_RecTest("\n", true);
+                    GUI_RecText("\n", true);
                     AddTime_Torectext();
-                    GUI_RecTest("芯片电源上电！\n", true);
+                    GUI_RecText("芯片电源上电！\n", true);
                     Thread.Sleep(100);
                     // Chip power is switched on through a programmer command, with a pause before
                     // the controls are unlocked.
@@ -989,9 +989,9 @@ namespace SerialCom
                     //--------------------------------------------------------
                     Button_ALLisfalse();
                     //--------------------------------------------------------
-                    GUI_RecTest("\n", true);
+                    GUI_RecText("\n", true);
                     AddTime_Torectext();
-                    GUI_RecTest("芯片电源断电！\n", true);
+                    GUI_RecText("芯片电源断电！\n", true);
                     BtnPowerIsOpen = false;
                     Flag_Reg = false;
                     //--------------------------------------------------------
@@ -1026,8 +1026,8 @@ namespace SerialCom
                     //--------------------------------------------------------
                     Button_ALLisfalse();                       //--------------增加可烧录有效位的说明
                     //--------------------------------------------------------
-                    GUI_RecTest("\n", true);
-                    GUI_RecTest("芯片电源断电！\n", true);
+                    GUI_RecText("\n", true);
+                    GUI_RecText("芯片电源断电！\n", true);
                     // In Flag_MDorAU mode the write button stays usable after power-off, so the
                     // next chip can be written without re-enabling it.
                     if (Flag_MDorAU)

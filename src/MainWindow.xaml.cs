@@ -297,7 +297,7 @@ private void btn_HVPPClose_Click(object sender, RoutedEventArgs e)
         {
             // The 100 ms pause lets the frame go out before the log line claims the supply is off.
             Send("$R,P,W,0003,0003,0000#"); Thread.Sleep(100);      //硬件输出关
-            GUI_RecTest("芯片烧录电源关闭！\n", true);
+            GUI_RecText("芯片烧录电源关闭！\n", true);
         }
         catch (Exception)
         {
